@@ -2,14 +2,9 @@ using System;
 
 using System.Collections.Generic;
 
-using RealEstate.Core.DataUtilities;
-using RealEstate.Core.TokenHelper;
-using RealEstate.Core.EntityUtilities;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using RealEstate.Core.WebUtilities;
 using System.Threading;
-using Transmission.SDK.Comon;
 
 namespace Transmission.SDK.ThreadPool
 {

@@ -1,11 +1,7 @@
-using RealEstate.Core.DataUtilities;
-using RealEstate.Core.TokenHelper;
 using System;
 using System.Text;
 
 
-using RealEstate.Core.WebUtilities;
-using Transmission.SDK.Comon;
 
 namespace Transmission.SDK.ThreadPool
 {

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using RealEstate.Core.DataUtilities;
-using Transmission.SDK.Comon;
 namespace Transmission.SDK.ThreadPool
 {
     /// <summary>
