@@ -807,7 +807,7 @@ namespace Transmission.SDK.ThreadPool
                                                             {
                                                                 for (int i = 0; i < _DownParameter.FilterDataTableSql.Length; i++)
                                                                 {
-                                                                    DataRow[] datas = dsReplace.Tables[0].Select(string.Format(" {0} AND ({1})", beginSqlWhere, _DownParameter.FilterDataTableSql[i]));
+                                                                    DataRow[] datas = updateDataRow[0].Table.Select(string.Format(" {0} AND ({1})", beginSqlWhere, _DownParameter.FilterDataTableSql[i]));
                                                                     //过滤字段
                                                                     if (_DownParameter.FilterFields != null && _DownParameter.FilterFields.Length > 0)
                                                                     {

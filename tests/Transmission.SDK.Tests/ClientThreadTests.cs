@@ -178,7 +178,14 @@ namespace Transmission.SDK.Tests
             CreateUploadTable("a", "b", "c", "skip");
             WriteCenterTable(TopTable, "", new JArray(JObject.Parse("{\"ID\": 2, \"NAME\": \"center\"}")));
 
-            string result = RunUntilEnd(NewClient(UploadConfig("NAME = 'skip'")), true);
+            ClientThread client = NewClient(UploadConfig("NAME = 'skip'"));
+            client.setVipStartUp(new List<string> { TopTable });
+            DateTime start = DateTime.Now;
+
+            string result = RunUntilEnd(client, true);
+
+            // A VIP table starts at once, not on the queue's next 10-second tick.
+            Assert.True(DateTime.Now - start < TimeSpan.FromSeconds(8));
 
             Assert.Contains("上传总条数:4 成功条数:2 智能过滤(不改变状态):1 失败条数:1", result);
             Assert.Equal(new[] { 1m, 3m }, SentIds());
@@ -204,6 +211,8 @@ namespace Transmission.SDK.Tests
         {
             Database.Helper().ExcuteSql("DROP TABLE IF EXISTS " + DownTable);
             Database.Helper().ExcuteSql("CREATE TABLE " + DownTable + " (ID NUMBER(10), NAME VARCHAR2(50), PRICE NUMBER(10,2), LOCKED NUMBER(1))");
+            // 1000 rows ahead of them put the center's rows on the second page of local data.
+            Database.Execute("INSERT INTO " + DownTable + " SELECT SEQ + 1000, :P0, 0, 0 FROM seq_1_to_1000", "filler");
             Database.Execute("INSERT INTO " + DownTable + " VALUES (1, :P0, 2.5, 0)", "same");
             Database.Execute("INSERT INTO " + DownTable + " VALUES (2, :P0, 1, 0)", "old");
             Database.Execute("INSERT INTO " + DownTable + " VALUES (3, :P0, 1, 1)", "locked");
@@ -214,7 +223,7 @@ namespace Transmission.SDK.Tests
             string result = RunUntilEnd(NewClient(DownloadConfig()), false);
 
             Assert.Contains("下发数据总条数:5 更新成功:1 添加成功:2 相同数据:1 智能过滤(整行数据):1", result);
-            DataTable local = Database.Helper().ExcuteSqlGetDataSet("SELECT ID, NAME, PRICE FROM " + DownTable + " ORDER BY ID").Tables[0];
+            DataTable local = Database.Helper().ExcuteSqlGetDataSet("SELECT ID, NAME, PRICE FROM " + DownTable + " WHERE ID < 1000 ORDER BY ID").Tables[0];
             Assert.Equal(new[] { "same", "new", "locked", "added", "added too" }, local.Rows.Cast<DataRow>().Select(row => (string)row["NAME"]).ToArray());
             Assert.Equal(4.25m, local.Rows[3]["PRICE"]);
             DataTable versions = Database.Helper().ExcuteSqlGetDataSet("SELECT SERVERPARTCODE, VERSIONUPDATE_DATE FROM HIGHWAY_EXCHANGE.T_DOWNUPDATE WHERE TABLENAME = '" + DownTable + "' ORDER BY SERVERPARTCODE").Tables[0];
