@@ -83,7 +83,7 @@ namespace Example
         {
             string[] settings = { "http://127.0.0.1:8090", "127.0.0.1", "3306", "TRANSMISSION", "transmission", "transmission" };
             Array.Copy(args, settings, Math.Min(args.Length, settings.Length));
-            Console.OutputEncoding = System.Text.Encoding.UTF8;
+            Console.OutputEncoding = new System.Text.UTF8Encoding(false);
 
             ClientThread client = new ClientThread(settings[0], "E01", "S01", "1", "SHOP01", "00-00-00-00-00-00", "M01");
             client.setConfigThread(new ExampleConfig());
