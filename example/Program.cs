@@ -1,3 +1,4 @@
+// Example host: does a host program's part for ClientThread (upload and download) on the stand-ins.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -91,22 +92,16 @@ namespace Example
             client.IsDownload(true);
 
             HashSet<string> ended = new HashSet<string>();
-            client.UploadStringEvent += (info, text) =>
+            Action<string, bool, string> report = (tableName, startToEnd, text) =>
             {
                 Console.WriteLine(text);
-                if (!info.StartToEnd)
+                if (!startToEnd)
                 {
-                    lock (ended) { ended.Add(info.TableName); }
+                    lock (ended) { ended.Add(tableName); }
                 }
             };
-            client.DownloadStringEvent += (info, text) =>
-            {
-                Console.WriteLine(text);
-                if (!info.StartToEnd)
-                {
-                    lock (ended) { ended.Add(info.TableName); }
-                }
-            };
+            client.UploadStringEvent += (info, text) => report(info.TableName, info.StartToEnd, text);
+            client.DownloadStringEvent += (info, text) => report(info.TableName, info.StartToEnd, text);
 
             Timer timer = new Timer();
             timer.Interval = 1000;
