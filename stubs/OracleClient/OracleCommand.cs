@@ -15,17 +15,17 @@ namespace System.Data.OracleClient
         Blob
     }
 
+    /// <summary>
+    /// MySqlConnector takes the parameter's type from its Value, so oracleType is not kept.
+    /// </summary>
     public sealed class OracleParameter
     {
         public OracleParameter(string name, OracleType oracleType)
         {
             ParameterName = name;
-            OracleType = oracleType;
         }
 
         public string ParameterName { get; private set; }
-
-        public OracleType OracleType { get; private set; }
 
         public object Value { get; set; }
     }
