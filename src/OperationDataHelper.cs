@@ -66,7 +66,7 @@ namespace Transmission.SDK
                             if (value != null)
                             {
                                 column += (string.IsNullOrEmpty(column) ? "" : ",") + pd.Name;
-                                columnValue += (string.IsNullOrEmpty(columnValue) ? "" : ",") + value;
+                                columnValue += (string.IsNullOrEmpty(columnValue) ? "" : ",") + Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
                             }
                         }
                         else if (IsType(pd.PropertyType, "System.Nullable`1[System.DateTime]") ||
@@ -75,12 +75,12 @@ namespace Transmission.SDK
                             if (value != null)
                             {
                                 column += (string.IsNullOrEmpty(column) ? "" : ",") + pd.Name;
-                                columnValue += (string.IsNullOrEmpty(columnValue) ? "" : ",") + string.Format("TO_DATE('{0}','YYYY/MM/DD HH24:MI:SS')", value);
+                                columnValue += (string.IsNullOrEmpty(columnValue) ? "" : ",") + string.Format(System.Globalization.CultureInfo.InvariantCulture, "TO_DATE('{0:yyyy/MM/dd HH:mm:ss}','YYYY/MM/DD HH24:MI:SS')", value);
                             }
                             else
                             {
                                 column += (string.IsNullOrEmpty(column) ? "" : ",") + pd.Name;
-                                columnValue += (string.IsNullOrEmpty(columnValue) ? "" : ",") + string.Format("TO_DATE('{0}','YYYY/MM/DD HH24:MI:SS')", DateTime.Now.ToString());
+                                columnValue += (string.IsNullOrEmpty(columnValue) ? "" : ",") + string.Format(System.Globalization.CultureInfo.InvariantCulture, "TO_DATE('{0:yyyy/MM/dd HH:mm:ss}','YYYY/MM/DD HH24:MI:SS')", DateTime.Now);
                             }
                         }
                         else
@@ -93,7 +93,7 @@ namespace Transmission.SDK
                     }
 
                 }
-                string sqlValue = string.Format("INSERT INTO {0}({1},{2}) VALUES({3},{4})", tableName, primaryKey, column, nextval, columnValue);
+                string sqlValue = string.Format("INSERT INTO {0}({1}{2}) VALUES({3}{4})", tableName, primaryKey, (string.IsNullOrEmpty(column) ? "" : ",") + column, nextval, (string.IsNullOrEmpty(columnValue) ? "" : ",") + columnValue);
                 oracleHelper.ExcuteSql(sqlValue);
             }
             catch (Exception ex)
@@ -168,12 +168,12 @@ namespace Transmission.SDK
                         {
                             if (value != null)
                             {
-                                column += (string.IsNullOrEmpty(column) ? "" : ",") + pd.Name + "=" + value;
+                                column += (string.IsNullOrEmpty(column) ? "" : ",") + pd.Name + "=" + Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
                                 for (int i = 0; i < whereName.Length; i++)
                                 {
                                     if (whereName[i].ToUpper().Equals(pd.Name.ToUpper()))
                                     {
-                                        where += (string.IsNullOrEmpty(where) ? "" : " AND ") + pd.Name + "=" + value;
+                                        where += (string.IsNullOrEmpty(where) ? "" : " AND ") + pd.Name + "=" + Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
                                     }
                                 }
                             }
@@ -183,12 +183,12 @@ namespace Transmission.SDK
                         {//时间型
                             if (value != null)
                             {
-                                column += (string.IsNullOrEmpty(column) ? "" : ",") + pd.Name + "=" + string.Format("TO_DATE('{0}','YYYY/MM/DD HH24:MI:SS')", value);
+                                column += (string.IsNullOrEmpty(column) ? "" : ",") + pd.Name + "=" + string.Format(System.Globalization.CultureInfo.InvariantCulture, "TO_DATE('{0:yyyy/MM/dd HH:mm:ss}','YYYY/MM/DD HH24:MI:SS')", value);
                                 for (int i = 0; i < whereName.Length; i++)
                                 {
                                     if (whereName[i].ToUpper().Equals(pd.Name.ToUpper()))
                                     {
-                                        where += (string.IsNullOrEmpty(where) ? "" : " AND ") + pd.Name + "=" + string.Format("TO_DATE('{0}','YYYY/MM/DD HH24:MI:SS')", value);
+                                        where += (string.IsNullOrEmpty(where) ? "" : " AND ") + pd.Name + "=" + string.Format(System.Globalization.CultureInfo.InvariantCulture, "TO_DATE('{0:yyyy/MM/dd HH:mm:ss}','YYYY/MM/DD HH24:MI:SS')", value);
                                     }
                                 }
                             }
@@ -285,7 +285,7 @@ namespace Transmission.SDK
                             if (value != null)
                             {
                                 column += (string.IsNullOrEmpty(column) ? "" : ",") + pd.Name;
-                                columnValue += (string.IsNullOrEmpty(columnValue) ? "" : ",") + value;
+                                columnValue += (string.IsNullOrEmpty(columnValue) ? "" : ",") + Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
                             }
                         }
                         else if (IsType(pd.PropertyType, "System.Nullable`1[System.DateTime]") ||
@@ -294,7 +294,7 @@ namespace Transmission.SDK
                             if (value != null)
                             {
                                 column += (string.IsNullOrEmpty(column) ? "" : ",") + pd.Name;
-                                columnValue += (string.IsNullOrEmpty(columnValue) ? "" : ",") + string.Format("TO_DATE('{0}','YYYY/MM/DD HH24:MI:SS')", value);
+                                columnValue += (string.IsNullOrEmpty(columnValue) ? "" : ",") + string.Format(System.Globalization.CultureInfo.InvariantCulture, "TO_DATE('{0:yyyy/MM/dd HH:mm:ss}','YYYY/MM/DD HH24:MI:SS')", value);
                             }
                         }
                         else
@@ -303,7 +303,7 @@ namespace Transmission.SDK
                     }
                     if (isPrimaryKey)
                     {
-                        sqlArray.Add(string.Format("INSERT INTO {0}({1},{2}) VALUES({3},{4})", tableName, primaryKey, column, nextval, columnValue));
+                        sqlArray.Add(string.Format("INSERT INTO {0}({1}{2}) VALUES({3}{4})", tableName, primaryKey, (string.IsNullOrEmpty(column) ? "" : ",") + column, nextval, (string.IsNullOrEmpty(columnValue) ? "" : ",") + columnValue));
                     }
                     else
                     {
@@ -450,7 +450,7 @@ namespace Transmission.SDK
         {
             if (type.ToString() == typeName)
                 return true;
-            else if (type.ToString() == "System.Object")
+            else if (type.ToString() == "System.Object" || type.BaseType == null)
                 return false;
             else
                 return IsType(type.BaseType, typeName);

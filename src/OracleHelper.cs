@@ -372,7 +372,7 @@ namespace Transmission.SDK
                     OracleCommandBuilder cb = new OracleCommandBuilder(conn1);
                     conn1.Update(dt);
                 }
-                catch (OleDbException e)
+                catch (OracleException e)
                 {
                     throw new Exception(e.Message);
                 }
@@ -401,11 +401,18 @@ namespace Transmission.SDK
                     OracleCommandBuilder pbuild = new OracleCommandBuilder(parent);
                     OracleDataAdapter child = new OracleDataAdapter(SqlStr[1], conn);
                     OracleCommandBuilder cbuild = new OracleCommandBuilder(child);
-                    ds.Tables.Add(ParentTable);
-                    ds.Tables.Add(ChildTable);
+                    //表可能已属于其它DataSet或同名，保存其副本
+                    DataTable parentTable = ParentTable.Copy();
+                    DataTable childTable = ChildTable.Copy();
+                    parentTable.TableName = "Parent";
+                    childTable.TableName = "Child";
+                    ds.Tables.Add(parentTable);
+                    ds.Tables.Add(childTable);
                     ds.Relations.Add(new DataRelation("ParentChild", ds.Tables[0].Columns[mainName], ds.Tables[1].Columns[mainName]));
                     parent.Update(ds.Tables[0]);
                     child.Update(ds.Tables[1]);
+                    ParentTable.AcceptChanges();
+                    ChildTable.AcceptChanges();
                 }
                 catch (OracleException e)
                 {

@@ -16,6 +16,11 @@ namespace Transmission.SDK.Tests
             public DateTime? CREATE_DATE { get; set; }
         }
 
+        public class TaggedSell : Sell
+        {
+            public IList<string> TAGS { get; set; }
+        }
+
         private readonly OracleHelper helper = Database.Helper();
 
         public OperationDataHelperTests()
@@ -58,6 +63,14 @@ namespace Transmission.SDK.Tests
 
             Assert.Equal(new object[] { 1m, "p", 4.5m, date }, Rows().Rows[0].ItemArray);
             Assert.Equal(new object[] { 2m, DBNull.Value, DBNull.Value, DBNull.Value }, Rows().Rows[1].ItemArray);
+        }
+
+        [Fact]
+        public void SkipsInterfaceTypedProperties()
+        {
+            OperationDataHelper<TaggedSell>.InsertTableData(helper, new List<TaggedSell> { new TaggedSell { SELL_ID = 1, NAME = "t", TAGS = new List<string> { "x" } } }, "T_SELLTEST");
+
+            Assert.Equal(new object[] { 1m, "t", DBNull.Value, DBNull.Value }, Rows().Rows[0].ItemArray);
         }
 
         [Fact]

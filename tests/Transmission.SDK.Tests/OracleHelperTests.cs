@@ -69,6 +69,25 @@ namespace Transmission.SDK.Tests
         }
 
         [Fact]
+        public void UpdateDataTableSavesParentAndChildTablesFromQueries()
+        {
+            helper.ExcuteSql("DROP TABLE IF EXISTS T_HELPERCHILD");
+            helper.ExcuteSql("CREATE TABLE T_HELPERCHILD (HELPERCHILD_ID NUMBER(10) PRIMARY KEY, HELPERTEST_ID NUMBER(10), NAME VARCHAR2(50))");
+            helper.ExcuteSql("ALTER TABLE T_HELPERTEST ADD PRIMARY KEY (HELPERTEST_ID)");
+            string[] sql = { "SELECT * FROM T_HELPERTEST", "SELECT * FROM T_HELPERCHILD" };
+            DataTable parent = helper.ExcuteSqlGetDataSet(sql[0]).Tables[0];
+            DataTable child = helper.ExcuteSqlGetDataSet(sql[1]).Tables[0];
+            parent.Rows.Add(1m, "parent", DBNull.Value, DBNull.Value);
+            child.Rows.Add(7m, 1m, "child");
+
+            helper.UpdateDataTable(parent, child, sql, "HELPERTEST_ID");
+
+            Assert.Equal(new[] { "parent" }, Names());
+            Assert.Equal("child", helper.ExcuteSqlBackData("SELECT NAME FROM T_HELPERCHILD WHERE HELPERTEST_ID = 1"));
+            Assert.Equal(DataRowState.Unchanged, child.Rows[0].RowState);
+        }
+
+        [Fact]
         public void SchemaFixMarksTableIdAsKeyWhereNoneIs()
         {
             DataTable columns = new DataTable();
