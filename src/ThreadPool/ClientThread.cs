@@ -254,7 +254,7 @@ namespace Transmission.SDK.ThreadPool
                 threadList = new Hashtable();
 
             if (tokenSourceList == null)
-                tokenSourceList = new Hashtable();
+                tokenSourceList = Hashtable.Synchronized(new Hashtable());
 
             if (listQueue == null)
             {
@@ -628,7 +628,7 @@ namespace Transmission.SDK.ThreadPool
                                             {
                                                 if (uploadResultInfo != null)
                                                 {
-                                                    uploadResultInfo.InterfaceError = jb.Property("msg").Value.ToString();
+                                                    uploadResultInfo.InterfaceError = jb.Property("msg") != null ? jb.Property("msg").Value.ToString() : begin;
                                                 }
                                             }
                                         }
@@ -971,7 +971,7 @@ namespace Transmission.SDK.ThreadPool
                         {
                             if (downResultInfo != null)
                             {
-                                downResultInfo.InterfaceError = jb.Property("msg").Value.ToString();
+                                downResultInfo.InterfaceError = jb.Property("msg") != null ? jb.Property("msg").Value.ToString() : begin;
                             }
                         }
                     }
@@ -1237,6 +1237,10 @@ namespace Transmission.SDK.ThreadPool
                                 OpenThreadPoolMain();
                                 return true;
                             }
+                        }
+                        finally
+                        {
+                            pingSender.Dispose();
                         }
                     }
                 }
