@@ -329,7 +329,7 @@ namespace Transmission.SDK.ThreadPool
 
                                 if (!timeCountList.ContainsKey(tableName))
                                 {
-                                    timeCountList.Add(tableName, (int)0);
+                                    timeCountList.Add(tableName, 0);
                                 }
                             }
                         }
@@ -360,7 +360,7 @@ namespace Transmission.SDK.ThreadPool
 
                                 if (!timeCountList.ContainsKey(tableName))
                                 {
-                                    timeCountList.Add(tableName, (int)0);
+                                    timeCountList.Add(tableName, 0);
                                 }
                             }
                         }
@@ -394,10 +394,10 @@ namespace Transmission.SDK.ThreadPool
 
                                     if (!timeCountList.ContainsKey(tableName))
                                     {
-                                        timeCountList.Add(tableName, (int)0);
+                                        timeCountList.Add(tableName, 0);
                                     }
                                     else {
-                                        timeCountList[tableName] = (int)0;
+                                        timeCountList[tableName] = 0;
                                     }
                                 }
                             }
@@ -412,7 +412,7 @@ namespace Transmission.SDK.ThreadPool
                     {
                         timer = new System.Windows.Forms.Timer();
                         timer.Interval = 10000;
-                        timer.Tick += new EventHandler(timer1_Tick);
+                        timer.Tick += new EventHandler(timer_Tick);
                     }
                     if (!timer.Enabled)
                     {
@@ -522,7 +522,7 @@ namespace Transmission.SDK.ThreadPool
                                                 {
                                                     if (jb.Property("rows") != null)
                                                     {
-                                                        JArray keys = JArray.Parse((jb.Property("rows")).Value.ToString());
+                                                        JArray keys = JArray.Parse(jb.Property("rows").Value.ToString());
                                                         string[][] keyStrings = new string[keys.Count][];//中心端存在数据
                                                         for (int j = 0; j < keys.Count; j++)
                                                         {
@@ -532,7 +532,7 @@ namespace Transmission.SDK.ThreadPool
                                                                 JObject jbKey = JObject.Parse(keys[j].ToString());
                                                                 if (jbKey.Property(tableKey.FieldKeyList.Keys.ElementAt(k)) != null)
                                                                 {
-                                                                    keyStrings[j][k] = (jbKey.Property(tableKey.FieldKeyList.Keys.ElementAt(k))).Value.ToString();
+                                                                    keyStrings[j][k] = jbKey.Property(tableKey.FieldKeyList.Keys.ElementAt(k)).Value.ToString();
                                                                 }
                                                             }
                                                         }
@@ -638,7 +638,7 @@ namespace Transmission.SDK.ThreadPool
                                 {
                                     if (uploadResultInfo != null)
                                     {
-                                        uploadResultInfo.Error = ex.Message.ToString();
+                                        uploadResultInfo.Error = ex.Message;
                                         uploadResultInfo.InterfaceError = begin;
                                     }
                                 }
@@ -650,7 +650,7 @@ namespace Transmission.SDK.ThreadPool
                 {
                     if (uploadResultInfo != null)
                     {
-                        uploadResultInfo.Error = ex.Message.ToString();
+                        uploadResultInfo.Error = ex.Message;
                     }
                 }
             }
@@ -727,10 +727,10 @@ namespace Transmission.SDK.ThreadPool
                         {
                             if ("1".Equals(jb.Property("error").Value.ToString()))
                             {
-                                JArray tableStatistics = JArray.Parse((jb.Property("rows")).Value.ToString());
+                                JArray tableStatistics = JArray.Parse(jb.Property("rows").Value.ToString());
                                 JObject jbStatistics = JObject.Parse(tableStatistics[0].ToString());
 
-                                downResultInfo.TotalNumber = int.Parse((jbStatistics.Property("numcount")).Value.ToString());
+                                downResultInfo.TotalNumber = int.Parse(jbStatistics.Property("numcount").Value.ToString());
 
                                 //完整刷新-清空数据
                                 if (_DownParameter.IsDeleteInsert)
@@ -743,7 +743,7 @@ namespace Transmission.SDK.ThreadPool
                                 }
 
                                 int resultPage = 1;
-                                while (resultPage <= int.Parse((jbStatistics.Property("numpage")).Value.ToString()))
+                                while (resultPage <= int.Parse(jbStatistics.Property("numpage").Value.ToString()))
                                 {//循环获取数据
                                     try
                                     {
@@ -756,10 +756,9 @@ namespace Transmission.SDK.ThreadPool
                                             {
                                                 if ("1".Equals(jb.Property("error").Value.ToString()))
                                                 {
-                                                    DataSet ds = JsonHelper.JsonToDataSet((jb.Property("rows")).Value.ToString());
+                                                    DataSet ds = JsonHelper.JsonToDataSet(jb.Property("rows").Value.ToString());
 
-                                                    decimal sumOrder;
-                                                    sumOrder = 0;
+                                                    decimal sumOrder = 0;
 
                                                     try
                                                     {
@@ -944,7 +943,7 @@ namespace Transmission.SDK.ThreadPool
                                         else
                                         {
                                             jb = JObject.Parse(_JsonString);
-                                            string[] strings = (jb.Property("SERVERPARTCODE").Value).ToString().Split(',');
+                                            string[] strings = jb.Property("SERVERPARTCODE").Value.ToString().Split(',');
                                             foreach (string item in strings)
                                             {
                                                 oracleHelper.ExecuteSqlTran(string.Format(@"INSERT INTO HIGHWAY_EXCHANGE.T_DOWNUPDATE(
@@ -962,7 +961,7 @@ namespace Transmission.SDK.ThreadPool
                                 {
                                     if (downResultInfo != null)
                                     {
-                                        downResultInfo.Error = ex.Message.ToString();
+                                        downResultInfo.Error = ex.Message;
                                     }
                                 }
                             }
@@ -1023,7 +1022,7 @@ namespace Transmission.SDK.ThreadPool
                     {
                         if ("1".Equals(jb.Property("error").Value.ToString()))
                         {
-                            DataSet ds = JsonHelper.JsonToDataSet((jb.Property("rows")).Value.ToString());
+                            DataSet ds = JsonHelper.JsonToDataSet(jb.Property("rows").Value.ToString());
                             string VERSIONUPDATE_DATE = ds.Tables[0].Rows[0]["VERSIONUPDATE_DATE"].ToString();
 
                             if (!string.IsNullOrWhiteSpace(VERSIONUPDATE_DATE))
@@ -1065,7 +1064,7 @@ namespace Transmission.SDK.ThreadPool
             {
                 if (_DownResultInfo != null)
                 {
-                    _DownResultInfo.Error = "接口更新时间控制错误日志:" + ex.Message.ToString();
+                    _DownResultInfo.Error = "接口更新时间控制错误日志:" + ex.Message;
                 }
             }
             finally
@@ -1083,8 +1082,7 @@ namespace Transmission.SDK.ThreadPool
         * */
         private static DataSet SplitDataTable(DataTable originalTab, int rowsNum)
         {
-            int tableNum = (int)Math.Ceiling((decimal)originalTab.Rows.Count / (decimal)rowsNum);
-            int count = originalTab.Rows.Count % rowsNum;
+            int tableNum = (int)Math.Ceiling((decimal)originalTab.Rows.Count / rowsNum);
 
             DataSet dataset = new DataSet();
             DataTable[] tables = new DataTable[tableNum];//建立存储子表的DataTable数组
@@ -1143,7 +1141,7 @@ namespace Transmission.SDK.ThreadPool
          * 延时队列执行
          * Date：2019-09-18
          * */
-        void timer1_Tick(object sender, EventArgs e)
+        void timer_Tick(object sender, EventArgs e)
         {
             try
             {
@@ -1198,7 +1196,7 @@ namespace Transmission.SDK.ThreadPool
                         {
                             if ("TOP".Equals(tableNameList[key]))
                             {
-                                if (!(allDataSql != null && createDateName != null && (tableDatas != null) && (stateNames != null) &&
+                                if (!(allDataSql != null && createDateName != null && tableDatas != null && stateNames != null &&
                                 allDataSql.Count == tableDatas.Count && createDateName.Count == stateNames.Count))
                                 {
                                     return false;
@@ -1207,7 +1205,7 @@ namespace Transmission.SDK.ThreadPool
 
                             if ("DOWN".Equals(tableNameList[key]))
                             {
-                                if (!(allDataSql != null && (tableDatas != null) &&
+                                if (!(allDataSql != null && tableDatas != null &&
                                 allDataSql.Count == tableDatas.Count))
                                 {
                                     return false;
