@@ -1,7 +1,5 @@
 using System;
 using System.Data;
-using System.Data.OleDb;
-using System.Data.SqlClient;
 using System.Collections.Generic;
 using System.Data.OracleClient;
 
@@ -105,8 +103,7 @@ namespace Transmission.SDK
             using (OracleConnection conn = new OracleConnection(ConnStr))
             {
                 DataSet ds = new DataSet();
-                string commandText;
-                commandText = "select a.TABLE_NAME,b.COMMENTS from user_tables a,user_tab_comments b WHERE a.TABLE_NAME=b.TABLE_NAME order by TABLE_NAME ";
+                string commandText = "select a.TABLE_NAME,b.COMMENTS from user_tables a,user_tab_comments b WHERE a.TABLE_NAME=b.TABLE_NAME order by TABLE_NAME ";
                 try
                 {
                     conn.Open();
@@ -296,7 +293,7 @@ namespace Transmission.SDK
                     {
                         for (int i = 0; i < SQLStringArray.Count; i++)
                         {
-                            cmd.CommandText = SQLStringArray[i].ToString();
+                            cmd.CommandText = SQLStringArray[i];
                             cmd.ExecuteNonQuery();
                         }
                         tran.Commit();//提交
@@ -368,9 +365,9 @@ namespace Transmission.SDK
                 conn.Open();
                 try
                 {
-                    OracleDataAdapter conn1 = new OracleDataAdapter(SqlStr, conn);
-                    OracleCommandBuilder cb = new OracleCommandBuilder(conn1);
-                    conn1.Update(dt);
+                    OracleDataAdapter adapter = new OracleDataAdapter(SqlStr, conn);
+                    OracleCommandBuilder cb = new OracleCommandBuilder(adapter);
+                    adapter.Update(dt);
                 }
                 catch (OracleException e)
                 {
